@@ -6,6 +6,7 @@ using Xunit;
 // ResGlobalVars is static: these tests stay in one class so that they don't run in parallel.
 public unsafe class FillingSequenceTests
 {
+  private static readonly string[] Steps = { "STARTAD", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" };
   private readonly FillingSequence program = new FillingSequence();
 
   public FillingSequenceTests()
@@ -56,14 +57,14 @@ public unsafe class FillingSequenceTests
   [Fact]
   public void ResetClearsEveryStepAndTheStepNumber()
   {
-    foreach (var name in new[] { "STARTAD", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" })
+    foreach (var name in Steps)
     {
       SetStep(name, true);
     }
     ResGlobalVars.FYLL_STEG_NR = 7;
     ResGlobalVars.FYLL_STEG_RESET = true;
     program.__Process();
-    foreach (var name in new[] { "STARTAD", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" })
+    foreach (var name in Steps)
     {
       Assert.False(Step(name), name);
     }

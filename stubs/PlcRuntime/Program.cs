@@ -61,6 +61,7 @@ unsafe
   while ((line = Console.ReadLine()) != null)
   {
     string[] parts = line.Split('=', 2);
+    string name = parts[0].Trim();
     if (line.StartsWith("wait ") && int.TryParse(line.Substring(5), out int ms))
     {
       long end = Environment.TickCount64 + ms;
@@ -74,9 +75,9 @@ unsafe
     {
       Console.WriteLine($"error: expected NAME=VALUE or wait MS: {line}");
     }
-    else if (!vars.TryGetValue(parts[0].Trim(), out var target))
+    else if (!vars.TryGetValue(name, out var target))
     {
-      Console.WriteLine($"error: unknown variable {parts[0].Trim()}");
+      Console.WriteLine($"error: unknown variable {name}");
     }
     else
     {
@@ -86,7 +87,7 @@ unsafe
       }
       catch (Exception e) when (e is FormatException || e is OverflowException)
       {
-        Console.WriteLine($"error: {parts[0].Trim()}: {e.Message}");
+        Console.WriteLine($"error: {name}: {e.Message}");
       }
     }
     Scan();
