@@ -140,13 +140,13 @@ namespace ProConOS_eCLR
         ResGlobalVars.FYLL_STEG_NR = 0;
       }
       // A 50 ms pulse on START_AUTO, while DemoMode_StartSeq is true, loads the counter with PV.
-      // Each rising edge of FYLL_STEG_1 then counts down, so the startup venting mode lasts for PV
-      // starts.
+      // Each fill start then counts down: FYLL_STEG_STARTAD rises with step 1 and, unlike step 1,
+      // holds past the scan. So the startup venting mode lasts for PV starts.
       TP_Trigger_StartupSeq.IN = ResGlobalVars.START_AUTO & DemoMode_StartSeq;
       TP_Trigger_StartupSeq.PT = 50u;
       TP_Trigger_StartupSeq.__Process();
       CTUD_StartupSeq.LOAD = TP_Trigger_StartupSeq.Q;
-      CTUD_StartupSeq.CD = ResGlobalVars.FYLL_STEG_1;
+      CTUD_StartupSeq.CD = ResGlobalVars.FYLL_STEG_STARTAD;
       CTUD_StartupSeq.PV = ResGlobalVars.iIterationsForStartupSequence;
       CTUD_StartupSeq.__Process();
       // The QU and QD edges are turned into 50 ms pulses. This way the venting mode is written

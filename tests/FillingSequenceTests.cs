@@ -130,16 +130,18 @@ public unsafe class FillingSequenceTests
     program.__Process();
     Assert.Equal(7, ResGlobalVars.iVentingMode);
 
-    // SUMMALARM holds step 1, so the counter counts its rising edge once.
+    // Two fill starts, each counted once, with a reset between them.
     Thread.Sleep(60);
-    ResGlobalVars.SUMMALARM = true;
-    ResGlobalVars.FYLL_STEG_1 = true;
+    ResGlobalVars.IB_1 = true;
     program.__Process();
     program.__Process();
     Assert.Equal(7, ResGlobalVars.iVentingMode);
-    ResGlobalVars.FYLL_STEG_1 = false;
+    ResGlobalVars.IB_1 = false;
+    ResGlobalVars.FYLL_STEG_RESET = true;
     program.__Process();
-    ResGlobalVars.FYLL_STEG_1 = true;
+    ResGlobalVars.IB_1 = true;
+    ResGlobalVars.FYLL_STEG_RESET = false;
+    program.__Process();
     program.__Process();
     Assert.Equal(42, ResGlobalVars.iVentingMode);
   }
